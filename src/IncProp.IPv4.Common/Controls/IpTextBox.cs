@@ -294,11 +294,11 @@ namespace FenveLia.IncProp.Common.Controls
 		/// </summary>
 		/// <param name="field">フィールド番号</param>
 		/// <param name="lower">範囲の下限の値</param>
-		/// <param name="uppper">範囲の上限の値</param>
-		public void SetFieldRange(int field,int lower ,int uppper)
+		/// <param name="upper">範囲の上限の値</param>
+		public void SetFieldRange(int field,int lower ,int upper)
 		{
 			int iRange;
-			iRange = MakeRange( lower, uppper );
+			iRange = MakeRange( lower, upper );
 			if (InternalParam.InitDone)
 			{
 				Message msg = Message.Create( Handle, (int)WndMsg.IPM_SETRANGE,

@@ -257,12 +257,12 @@ namespace FenveLia.IncProp.Common.Controls
         /// </summary>
         /// <param name="field">フィールド番号</param>
         /// <param name="lower">範囲の下限の値</param>
-        /// <param name="uppper">範囲の上限の値</param>
+        /// <param name="upper">範囲の上限の値</param>
         /// <exception cref="ArgumentOutOfRangeException">lower または upper の値が範囲外です</exception>
-        public void SetFieldRange(int field, int lower, int uppper)
+        public void SetFieldRange(int field, int lower, int upper)
         {
             int Range;
-            Range = MakeRange(lower, uppper);
+            Range = MakeRange(lower, upper);
             if (init_done)
             {
                 Message msg = Message.Create(this.Handle, (int)WndMsg.IPM_SETRANGE,
