@@ -261,12 +261,12 @@ namespace FenveLia.IncProp.Common.Controls
         /// <exception cref="ArgumentOutOfRangeException">lower または upper の値が範囲外です</exception>
         public void SetFieldRange(int field, int lower, int upper)
         {
-            int Range;
-            Range = MakeRange(lower, upper);
+            int range;
+            range = MakeRange(lower, upper);
             if (init_done)
             {
                 Message msg = Message.Create(this.Handle, (int)WndMsg.IPM_SETRANGE,
-                   new IntPtr(field), new IntPtr(Range));
+                   new IntPtr(field), new IntPtr(range));
                 WndProc(ref msg);
             }
         }
