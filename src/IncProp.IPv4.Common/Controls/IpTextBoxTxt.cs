@@ -95,12 +95,12 @@ namespace FenveLia.IncProp.Common.Controls
                     if (this.RightToLeft == RightToLeft.No ||
                         (this.RightToLeft == RightToLeft.Inherit && this.Parent.RightToLeft == RightToLeft.No))
                     {
-                        cp.ExStyle = (int)cp.ExStyle ^ (int)WndStyleEx.WS_EX_LEFT ^ (int)WndStyleEx.WS_EX_LTRREADING
+                        cp.ExStyle = cp.ExStyle ^ (int)WndStyleEx.WS_EX_LEFT ^ (int)WndStyleEx.WS_EX_LTRREADING
                             ^ (int)WndStyleEx.WS_EX_RIGHTSCROLLBAR;
                     }
                     else
                     {
-                        cp.ExStyle = (int)cp.ExStyle | (int)WndStyleEx.WS_EX_RIGHT | (int)WndStyleEx.WS_EX_RTLREADING
+                        cp.ExStyle = cp.ExStyle | (int)WndStyleEx.WS_EX_RIGHT | (int)WndStyleEx.WS_EX_RTLREADING
                             | (int)WndStyleEx.WS_EX_LEFTSCROLLBAR;
                     }
                 }
