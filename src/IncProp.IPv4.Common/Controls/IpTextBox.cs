@@ -104,7 +104,7 @@ namespace FenveLia.IncProp.Common.Controls
 		public event FieldChangedHandler FieldChanged;
 
 		/// <summary>
-		/// IpTextBox クラスの新しいインスタンスを初期化します。
+		/// IpTextBox2 クラスの新しいインスタンスを初期化します。
 		/// </summary>
 		public IpTextBox2()
 		{
